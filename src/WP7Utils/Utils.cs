@@ -112,10 +112,29 @@ namespace WP7Utils
         }
         
         /// <summary>
-        /// Has no body, so every Log call does nothing.
+        /// Writes one line to each target in LogTo; the file is opened for appending on first use.
         /// </summary>
         private void LogString(LogLevel level, string msg)
         {
+            lock (this)
+            {
+                string line = "{0} {1}: {2}".With(DateTime.Now, level, msg);
+                if ((LogTo & To.Console) == To.Console)
+                {
+                    System.Diagnostics.Debug.WriteLine(line);
+                }
+                if ((LogTo & To.File) == To.File)
+                {
+                    if (logStream == null)
+                    {
+                        logFile = IsolatedStorageFile.GetUserStoreForApplication();
+                        logStream = logFile.OpenFile(LogFileName, System.IO.FileMode.Append);
+                    }
+                    var writer = new System.IO.StreamWriter(logStream);
+                    writer.WriteLine(line);
+                    writer.Flush();
+                }
+            }
         }
     }
 }
