@@ -462,6 +462,18 @@ namespace Taskboard
 
         private void GestureListener_Flick(object sender, FlickGestureEventArgs e)
         {
+            var p = e.GetPosition(Application.Current.RootVisual);
+            if (e.Direction == System.Windows.Controls.Orientation.Horizontal && GetNoteViewByPosition(p) == null)
+            {
+                var r = VisualTreeHelper.FindElementsInHostCoordinates(p, Application.Current.RootVisual);
+                if (!r.Contains(panelBottom))
+                {
+                    // A flick to the left brings the next board in from the right, and the other way round.
+                    bool next = e.HorizontalVelocity < 0;
+                    var board = next ? MainModel.GetInstance().GetNextBoard(GetModel()) : MainModel.GetInstance().GetPrevBoard(GetModel());
+                    WP7Utils.Navigation.NavigateToPage<BoardPage>("boardid", board.Id, "animate", next ? "right" : "left");
+                }
+            }
         }
 
         private void BoardTitle_Click(object sender, RoutedEventArgs e)

@@ -11,6 +11,7 @@ using Microsoft.Phone.Shell;
 
 using WP7Utils;
 using Size = System.Windows.Size;
+using GestureEventArgs = Microsoft.Phone.Controls.GestureEventArgs;
 
 namespace Taskboard
 {
