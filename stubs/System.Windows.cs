@@ -14,8 +14,8 @@ namespace System.Windows
             Y = y;
         }
 
-        public double X { get; set; }
-        public double Y { get; set; }
+        public double X { get; private set; }
+        public double Y { get; private set; }
 
         public static bool operator ==(Point a, Point b)
         {
