@@ -58,10 +58,10 @@ namespace System.Windows.Media
 {
     public struct Color
     {
-        public byte A { get; set; }
-        public byte R { get; set; }
-        public byte G { get; set; }
-        public byte B { get; set; }
+        public byte A { get; private set; }
+        public byte R { get; private set; }
+        public byte G { get; private set; }
+        public byte B { get; private set; }
 
         public static Color FromArgb(byte a, byte r, byte g, byte b)
         {
