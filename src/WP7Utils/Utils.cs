@@ -45,10 +45,9 @@ namespace WP7Utils
         private IsolatedStorageFileStream logStream;
 
         /// <summary>
-        /// Never assigned, so each call returns a fresh Log and its open stream is not shared
-        /// between calls.
+        /// The one Log, so LogTo and the open log stream are shared by every call.
         /// </summary>
-        private static readonly Log instance;
+        private static readonly Log instance = new Log();
         public static Log GetInstance() { return instance ?? new Log(); }
         
         public void Close()
@@ -87,9 +86,11 @@ namespace WP7Utils
                 {
                     Close();
                     var logFile = IsolatedStorageFile.GetUserStoreForApplication();
-                    var logStream = logFile.OpenFile(LogFileName, System.IO.FileMode.Open);
-                    var reader = new System.IO.StreamReader(logStream);
-                    return reader.ReadToEnd();
+                    using (var logStream = logFile.OpenFile(LogFileName, System.IO.FileMode.Open))
+                    {
+                        var reader = new System.IO.StreamReader(logStream);
+                        return reader.ReadToEnd();
+                    }
                 }
                 catch (Exception)
                 { }

@@ -61,12 +61,32 @@ namespace Taskboard.Tests
         }
 
         [Fact]
-        public void EmailLogSendsTheLogToSupport()
+        public void EmailLogSendsEveryLoggedLineToSupport()
         {
-            var mail = Mail(WP7Utils.Log.GetInstance().EmailLog);
+            var log = WP7Utils.Log.GetInstance();
+            log.LogTo = WP7Utils.Log.To.File;
+            try
+            {
+                WP7Utils.Log.LogTrace("first line");
+                WP7Utils.Log.LogError("second line");
+                var mail = Mail(WP7Utils.Log.GetInstance().EmailLog);
 
-            Assert.Equal("To: support@stickynotes.example" + Environment.NewLine + "Subject: application.log" + Environment.NewLine
-                + Environment.NewLine + Environment.NewLine, mail);
+                Assert.StartsWith("To: support@stickynotes.example" + Environment.NewLine + "Subject: application.log" + Environment.NewLine, mail);
+                Assert.Contains("Trace: first line", mail);
+                Assert.Contains("Error: second line", mail);
+
+                WP7Utils.Log.LogTrace("third line");
+                mail = Mail(WP7Utils.Log.GetInstance().EmailLog);
+
+                Assert.Contains("first line", mail);
+                Assert.Contains("second line", mail);
+                Assert.Contains("third line", mail);
+            }
+            finally
+            {
+                log.LogTo = WP7Utils.Log.To.Console;
+                log.Close();
+            }
         }
     }
 }
