@@ -88,9 +88,13 @@ namespace Taskboard
 
             var pm = e.NewValue as INotifyPropertyChanged;
 
+            // The handlers added to an earlier board are taken off first.
+            if (e.OldValue is BoardModel)
+            {
+                p.UnbindModel(e.OldValue as BoardModel);
+            }
             // BoardModel is the only type that gets through. Any other new value, including null,
-            // becomes null here and BindModel fails on it. Handlers added to an earlier model are
-            // never removed.
+            // becomes null here and BindModel fails on it.
             p.BindModel(pm as BoardModel);
         }
 
@@ -141,6 +145,11 @@ namespace Taskboard
         {
             // Saving whenever the page is left keeps moves and edits made on the board.
             MainModel.GetInstance().SaveToFile();
+            // Going back takes this page off the back stack for good, so it lets go of the board.
+            if (e.NavigationMode == NavigationMode.Back)
+            {
+                UnbindModel(GetModel());
+            }
             base.OnNavigatedFrom(e);
         }
 
@@ -165,7 +174,7 @@ namespace Taskboard
             mainCanvas.Children.Add(n);
             n.DataContext = note;
 
-            // The handler is taken off again in RemoveNoteView.
+            // The handler is taken off again in RemoveNoteView or UnbindModel.
             note.MoveComplete += NoteModel_MoveComplete;
         }
 
@@ -255,6 +264,21 @@ namespace Taskboard
             }
 
 
+        }
+
+        private void UnbindModel(BoardModel model)
+        {
+            model.Notes.CollectionChanged -= Notes_CollectionChanged;
+            model.NoteDrawerChanged -= model_NoteDrawerChanged;
+            foreach (var n in model.Notes)
+            {
+                n.MoveComplete -= NoteModel_MoveComplete;
+            }
+            // A note view listens to its note, so it is let go of its note as well.
+            foreach (var view in mainCanvas.Children.OfType<NoteView>())
+            {
+                view.DataContext = null;
+            }
         }
 
         void model_NoteDrawerChanged(NoteModel note)

@@ -53,6 +53,8 @@ namespace Taskboard
             if (e.AddedItems.Count > 0)
             { 
                 WP7Utils.Navigation.NavigateToPage<BoardPage>("boardid", (e.AddedItems[0] as BoardModel).Id);
+                // Cleared so the same board can be tapped again on return.
+                listItems.SelectedIndex = -1;
             }
         }
 

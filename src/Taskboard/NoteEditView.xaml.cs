@@ -49,6 +49,8 @@ namespace Taskboard
 
         protected override void OnNavigatedTo(NavigationEventArgs e)
         {
+            // Coming back to this page (e.g. from About) keeps the clone and its unsaved edits.
+            if (GetModel() != null) return;
             // Both "noteid" and "newnote" must be in the query; the indexer throws if either is
             // missing.
             var noteId = NavigationContext.QueryString["noteid"];

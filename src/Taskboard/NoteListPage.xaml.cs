@@ -29,6 +29,8 @@ namespace Taskboard
         }
         protected override void OnNavigatedTo(System.Windows.Navigation.NavigationEventArgs e)
         {
+            // Coming back to this page (e.g. from About) keeps the notes the user has selected.
+            if (GetModel() != null) return;
             // Both keys are required; without them the list stays unbound and GetModel returns
             // null, so SelectionExists would throw.
             if (this.NavigationContext.QueryString.ContainsKey("boardid")
@@ -73,8 +75,8 @@ namespace Taskboard
         private void btnDelete_Click(object sender, EventArgs e)
         {
             if (!SelectionExists()) return;
-            // The loop runs over the lazy query while notes are removed from the board, so it
-            // enumerates the collection it is changing.
+            // The query sorts, so it reads all the drawer's notes before yielding the first one;
+            // removing notes from the board in the loop does not disturb it.
             foreach (var n in GetModel())
             {
                 if (n.Selected) n.Remove();

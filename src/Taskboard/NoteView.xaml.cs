@@ -40,11 +40,14 @@ namespace Taskboard
         private static void DataContextChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
         {
             var view = (NoteView)sender;
+            var oldNotifier = e.OldValue as INotifyPropertyChanged;
+            if (oldNotifier != null)
+            {
+                oldNotifier.PropertyChanged -= view.noteModel_PropertyChanged;
+            }
             var notifier = e.NewValue as INotifyPropertyChanged;
             if (notifier != null)
             {
-                // The old model is never unhooked, so a reused view keeps listening to earlier
-                // notes as well.
                 notifier.PropertyChanged += view.noteModel_PropertyChanged;
             }
             view.UpdateNotePosition();
