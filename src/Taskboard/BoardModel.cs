@@ -243,9 +243,9 @@ namespace Taskboard
             var drawerLimits = new Dictionary<string, int>();
             // Only the newest notes per drawer are kept: 15 in trash, 500 in later, 50 in done.
             // Older ones are lost on the next load.
-            drawerLimits["Trash"] = 15;
-            drawerLimits["Later"] = 500;
-            drawerLimits["Done"] = 50;
+            drawerLimits[NoteModel.DRAWER_TRASH] = 15;
+            drawerLimits[NoteModel.DRAWER_LATER] = 500;
+            drawerLimits[NoteModel.DRAWER_DONE] = 50;
             // Notes on the board surface are all saved with no limit. Notes in any other drawer
             // name are not saved.
             foreach (var n in Notes.Where(n => n.Drawer == null)) { doc.Root.Add(n.ToXml()); }

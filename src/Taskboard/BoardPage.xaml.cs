@@ -181,9 +181,9 @@ namespace Taskboard
         private void AnimateMoveToDrawer(NoteView view)
         {
             Dictionary<string, FrameworkElement> areas = new Dictionary<string, FrameworkElement>();
-            areas["Done"] = areaDone;
-            areas["Trash"] = areaTrash;
-            areas["Later"] = areaLater;
+            areas[NoteModel.DRAWER_DONE] = areaDone;
+            areas[NoteModel.DRAWER_TRASH] = areaTrash;
+            areas[NoteModel.DRAWER_LATER] = areaLater;
 
             // Drawer must be one of "Done", "Trash" or "Later". Any other value, or a view with no
             // model, throws here.
@@ -348,19 +348,19 @@ namespace Taskboard
                 // touches no area, Drawer is left unchanged and the note stays on the board.
                 if (trashOverlap > doneOverlap && trashOverlap > laterOverlap)
                 {
-                    note.Drawer = "Trash";
+                    note.Drawer = NoteModel.DRAWER_TRASH;
                 }
                 else
                 {
                     if (laterOverlap > doneOverlap && laterOverlap > trashOverlap)
                     {
-                        note.Drawer = "Later";
+                        note.Drawer = NoteModel.DRAWER_LATER;
                     }
                     else
                     {
                         if (doneOverlap > laterOverlap && doneOverlap > trashOverlap)
                         {
-                            note.Drawer = "Done";
+                            note.Drawer = NoteModel.DRAWER_DONE;
                         }
                     }
                 }
@@ -464,19 +464,19 @@ namespace Taskboard
             // Marking the event handled stops it from going on to other handlers before the drawer
             // list opens.
             e.Handled = true;
-            WP7Utils.Navigation.NavigateToPage<NoteListPage>("boardid", GetModel().Id, "drawer", "Done");
+            WP7Utils.Navigation.NavigateToPage<NoteListPage>("boardid", GetModel().Id, "drawer", NoteModel.DRAWER_DONE);
         }
 
         private void areaLater_ManipulationStarted(object sender, ManipulationStartedEventArgs e)
         {
             e.Handled = true;
-            WP7Utils.Navigation.NavigateToPage<NoteListPage>("boardid", GetModel().Id, "drawer", "Later");
+            WP7Utils.Navigation.NavigateToPage<NoteListPage>("boardid", GetModel().Id, "drawer", NoteModel.DRAWER_LATER);
         }
 
         private void areaTrash_ManipulationStarted(object sender, ManipulationStartedEventArgs e)
         {
             e.Handled = true;
-            WP7Utils.Navigation.NavigateToPage<NoteListPage>("boardid", GetModel().Id, "drawer", "Trash");
+            WP7Utils.Navigation.NavigateToPage<NoteListPage>("boardid", GetModel().Id, "drawer", NoteModel.DRAWER_TRASH);
         }
 
         private void btnBoards_Click(object sender, RoutedEventArgs e)
