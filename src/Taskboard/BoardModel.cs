@@ -24,7 +24,7 @@ namespace Taskboard
 		public BoardModel()
 		{
 			id = Guid.NewGuid().ToString();
-            Notes.CollectionChanged += new NotifyCollectionChangedEventHandler(Items_CollectionChanged);
+            Notes.CollectionChanged += new NotifyCollectionChangedEventHandler(Notes_CollectionChanged);
         }
         public BoardModel(string _title) : this()
         {
@@ -35,7 +35,7 @@ namespace Taskboard
         /// Only Add and Remove are handled. Clear raises Reset with no item lists, so notes cleared
         /// that way keep their Parent and their PropertyChanged handler.
         /// </summary>
-        void Items_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
+        void Notes_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
             if (e.Action == NotifyCollectionChangedAction.Add)
             {
@@ -258,11 +258,11 @@ namespace Taskboard
             }
             
             // Save the file
-            using (var service = IsolatedStorageFile.GetUserStoreForApplication())
+            using (var isoStore = IsolatedStorageFile.GetUserStoreForApplication())
             {
                 // Create truncates an existing file, so a failure during Save can leave it partly
                 // written.
-                using (var dataFile = new IsolatedStorageFileStream(filename, System.IO.FileMode.Create, service))
+                using (var dataFile = new IsolatedStorageFileStream(filename, System.IO.FileMode.Create, isoStore))
                 {
                     doc.Save(dataFile);
                 }

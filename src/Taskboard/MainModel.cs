@@ -30,8 +30,8 @@ namespace Taskboard
         private void SaveToFile(string filename)
         {
             XDocument xDoc = this.ToXml();
-            using (IsolatedStorageFile settings = IsolatedStorageFile.GetUserStoreForApplication())
-            using (var stream = new IsolatedStorageFileStream(filename, System.IO.FileMode.Create, settings))
+            using (IsolatedStorageFile isoStore = IsolatedStorageFile.GetUserStoreForApplication())
+            using (var stream = new IsolatedStorageFileStream(filename, System.IO.FileMode.Create, isoStore))
             {
                 xDoc.Save(stream);
             }
@@ -73,10 +73,10 @@ namespace Taskboard
         {
             try
             {
-                using (IsolatedStorageFile settings = IsolatedStorageFile.GetUserStoreForApplication())
+                using (IsolatedStorageFile isoStore = IsolatedStorageFile.GetUserStoreForApplication())
                 {
-                    if (!settings.FileExists(filename)) return false;
-                    using (var stream = new IsolatedStorageFileStream(filename, System.IO.FileMode.Open, settings))
+                    if (!isoStore.FileExists(filename)) return false;
+                    using (var stream = new IsolatedStorageFileStream(filename, System.IO.FileMode.Open, isoStore))
                     {
                         XDocument xDoc = XDocument.Load(stream);
                         // FromXml clears the boards before reading, so a failure partway leaves a

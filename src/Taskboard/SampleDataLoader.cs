@@ -97,11 +97,11 @@ namespace Taskboard
 			// Indexes into GetSupportedColors, so every entry must be below its length. The
 			// counter restarts per board, so a board may hold at most 12 notes; Groceries has 9.
 			int[] colors = new int[]{1, 0, 2, 3, 2, 1, 3, 0, 1, 2, 0, 3};
-			var avalues = NoteModel.GetSupportedColors();
+			var supportedColors = NoteModel.GetSupportedColors();
 			foreach (var board in model.Boards) {
 				int i = 0;
 				foreach (var n in board.Notes) {
-                    n.BackgroundColor = avalues[colors[i]].ToString();
+                    n.BackgroundColor = supportedColors[colors[i]].ToString();
 					i++;
 				}
 			}
