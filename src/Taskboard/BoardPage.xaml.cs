@@ -86,8 +86,6 @@ namespace Taskboard
         {
             var p = sender as BoardPage;
 
-            var pm = e.NewValue as INotifyPropertyChanged;
-
             // The handlers added to an earlier board are taken off first.
             if (e.OldValue is BoardModel)
             {
@@ -95,7 +93,7 @@ namespace Taskboard
             }
             // BoardModel is the only type that gets through. Any other new value, including null,
             // becomes null here and BindModel fails on it.
-            p.BindModel(pm as BoardModel);
+            p.BindModel(e.NewValue as BoardModel);
         }
 
         protected override void OnNavigatedTo(NavigationEventArgs e)
@@ -187,7 +185,7 @@ namespace Taskboard
 
             // Drawer must be one of "Done", "Trash" or "Later". Any other value, or a view with no
             // model, throws here.
-            var area = areas[view.GetModel().Drawer as string];
+            var area = areas[view.GetModel().Drawer];
 
             // The target sits a quarter of the way down the area, not at its vertical center, so
             // the note lands in the upper part of the drawer. With a 100x80 area the local point
@@ -410,7 +408,7 @@ namespace Taskboard
         {
             NoteModel n = new NoteModel();
             // The 30-unit offset roughly centres the new note on the finger. A tap at (100, 200)
-            // puts the note's position at (70, 200-30=170).
+            // puts the note's position at (70, 170).
             n.Position = new Point(X - 30, Y - 30);
             // The note is added before the editor opens, so it already exists in the model when
             // NoteEditView looks it up by id.

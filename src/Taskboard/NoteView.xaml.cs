@@ -72,7 +72,7 @@ namespace Taskboard
             {
                 parent = parent.Parent as FrameworkElement;
             }
-            return parent != null ? parent as BoardPage : null;
+            return parent as BoardPage;
         }
 
         void UpdateNotePosition()
@@ -142,7 +142,7 @@ namespace Taskboard
             Point delta = new Point(e.HorizontalVelocity / 100, e.VerticalVelocity / 100);
             Log.LogTrace("NoteView: GestureListener_Flick delta {0} {1} angle {2}".With(delta.X, delta.Y, e.Angle));
 
-            ShiftNote(GetModel(), new Point(e.HorizontalVelocity / 100, e.VerticalVelocity / 100));
+            ShiftNote(GetModel(), delta);
 
             GoToNormalAppearance();
             // Flicks end the move here, as DragCompleted does for drags.

@@ -48,7 +48,7 @@ namespace WP7Utils
         /// The one Log, so LogTo and the open log stream are shared by every call.
         /// </summary>
         private static readonly Log instance = new Log();
-        public static Log GetInstance() { return instance ?? new Log(); }
+        public static Log GetInstance() { return instance; }
         
         public void Close()
         {
