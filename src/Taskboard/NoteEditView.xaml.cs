@@ -44,7 +44,7 @@ namespace Taskboard
         {
             // Tag holds the Color set in NoteEditView_Loaded, so this only works once the page has
             // loaded.
-            SelectColor(((Color)(sender as FrameworkElement).Tag));
+            SelectColor((Color)(sender as FrameworkElement).Tag);
         }
 
         protected override void OnNavigatedTo(NavigationEventArgs e)
@@ -87,7 +87,7 @@ namespace Taskboard
             foreach (var colorElement in getColorElements())
             {
                 colorElement.Margin = new Thickness(12);
-                if ((((colorElement as Rectangle).Fill) as SolidColorBrush).Color == color)
+                if (((colorElement as Rectangle).Fill as SolidColorBrush).Color == color)
                 {
                     colorElement.Margin = new Thickness(3);
                     GetModel().BackgroundColor = color.ToString();
@@ -115,7 +115,7 @@ namespace Taskboard
             {
                 // Needed again here because the swatches have no fill when BindModel runs during
                 // navigation, so nothing could match then.
-                SelectColor((ColorConverter.ToColor(GetModel().BackgroundColor)));
+                SelectColor(ColorConverter.ToColor(GetModel().BackgroundColor));
             }
             textNote.Focus();
         }
